@@ -4,12 +4,10 @@ using System.Data;
 using System.Linq;
 using Microsoft.Practices.CompositeUI;
 using MassScheduling.Services.Interface;
-using MassScheduling.Common;
 using Velneto.RISr2.Datastore;
 using Velneto.RISr2.Lib;
 using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.r2Common.Utils;
-using Velneto.RISr2.r2DynamicSearch;
 
 
 namespace MassScheduling.Services

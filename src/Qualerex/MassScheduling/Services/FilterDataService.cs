@@ -104,9 +104,7 @@ namespace Qualerex.MassScheduling.Services
         public void FillMasterFilters(MassGroups ds)
         {
             WebReference.ServiceWse facade = RISDataStore.getInstance() as WebReference.ServiceWse;
-            // This fills from the same named query as the patients-by-group load, not a master
-            // filter query.
-            facade.FillFilterGroupsTableByName(ds, "FillPatientsByScreenGroup");
+            facade.FillFilterGroupsTableByName(ds, "FillMMMasterFilterTable");
         }
 
         public void FillPatientsByScreenGroup(MassGroups ds, decimal screenGroupKey)
