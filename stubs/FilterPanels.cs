@@ -13,7 +13,6 @@ namespace r2DynamicSearch.Filters
 
     public class FilterField
     {
-        public string DataSet { get; set; }
         public string DataTable { get; set; }
         public string DataField { get; set; }
         public string DataType { get; set; }
@@ -71,7 +70,6 @@ namespace r2DynamicSearch.Filters
                 {
                     FilterField = new FilterField
                     {
-                        DataSet = (string)panel.Element("DataSet"),
                         DataTable = (string)panel.Element("DataTable"),
                         DataField = (string)panel.Element("DataField"),
                         DataType = (string)panel.Element("DataType"),

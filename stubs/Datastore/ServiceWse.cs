@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Velneto.RISr2.r2Common.Utils;
 
 namespace Velneto.RISr2.Datastore.WebReference
 {
