@@ -135,6 +135,13 @@ namespace MassScheduling.Tests
         public void ATemplateWithoutAMasterFilterRunsThePanelsAlone()
         {
             Assert.Equal(new[] { 6m }, Keys(Filters.RunGroupFilter(Panel("PERSON_KEY", "System.Decimal", "6"), 2, false, 1).Tables[0], "PERSON_KEY"));
+
+            MassSchedulingFilterGroups masterFilters = Filters.GetFilterGroupMasterFilters();
+            masterFilters.MM_MASTER_FILTER.Rows[0]["VALUE"] = "1 = 1";
+            Filters.UpdateMassSchedulingMasterFilters(masterFilters);
+            int duplicates;
+            Assert.Equal(new[] { 2m }, Keys(Filters.RunGroupFilter(Panel("LAST_NAME", "System.String", "Cohen"), 1, false, 1).Tables[0], "PERSON_KEY"));
+            Assert.Equal(1, Filters.GetNumberOfPatientsMatchFilter(Panel("LAST_NAME", "System.String", "Cohen"), 1, 1, out duplicates));
         }
 
         [Fact]

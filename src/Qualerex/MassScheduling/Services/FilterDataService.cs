@@ -535,9 +535,8 @@ namespace Qualerex.MassScheduling.Services
             }
             if (FiltersWorkItem.Logger.IsDebugEnabled)
                 FiltersWorkItem.Logger.Debug(string.Format("Master filters tables are: {0}",tables.ToString()));
-            // Removes the trailing ';'. If no known table appears in the filter, the builder is
-            // empty and Remove(-1, 1) throws.
-            return tables.ToString().Remove(tables.Length - 1, 1);
+            // Removes the trailing ';'. If no known table appears in the filter, the list is empty.
+            return tables.Length > 0 ? tables.ToString().Remove(tables.Length - 1, 1) : string.Empty;
         }
     }
 }
