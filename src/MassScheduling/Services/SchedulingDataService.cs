@@ -28,7 +28,7 @@ namespace MassScheduling.Services
         DataSetContainer m_dscSearchResult;
         private SPSCodes mdsSPSCodes = new SPSCodes();
         private ProcedurePlan mdsProcPlan = new ProcedurePlan();
-        private ModalityScheduleGroup msg = new ModalityScheduleGroup();
+        private ModalityScheduleGroup mdsModalityScheduleGroup = new ModalityScheduleGroup();
         private Modality mdsModalities = new Velneto.RISr2.Datastore.WebReference.Modality();
         private OrganizationStructure mdsOrgStruct = new OrganizationStructure();
 
@@ -42,7 +42,7 @@ namespace MassScheduling.Services
             // tables then replace them.
             mdsSPSCodes = (SPSCodes)RISDataStore.getInstance().getLookupTable(mdsSPSCodes.DataSetName);
             mdsProcPlan = (ProcedurePlan)RISDataStore.getInstance().getLookupTable(mdsProcPlan.DataSetName);
-            msg = (ModalityScheduleGroup)RISDataStore.getInstance().getLookupTable(msg.DataSetName);
+            mdsModalityScheduleGroup = (ModalityScheduleGroup)RISDataStore.getInstance().getLookupTable(mdsModalityScheduleGroup.DataSetName);
             mdsModalities = (Velneto.RISr2.Datastore.WebReference.Modality)RISDataStore.getInstance().getLookupTable(mdsModalities.DataSetName);
             mdsOrgStruct = (Velneto.RISr2.Datastore.WebReference.OrganizationStructure)RISDataStore.getInstance().getLookupTable(mdsOrgStruct.DataSetName);
         }
@@ -155,8 +155,8 @@ namespace MassScheduling.Services
         {
             // Modalities are limited to the current user's default modality schedule group.
             ModalityScheduleGroup.MODALITY_SCHEDULERow[] msrRows 
-                = (ModalityScheduleGroup.MODALITY_SCHEDULERow[])msg.MODALITY_SCHEDULE.Select(msg.MODALITY_SCHEDULE.SPS_CODE_KEYColumn.ColumnName 
-                    + " = " + SPSCode + " and " + msg.MODALITY_SCHEDULE.MODALITY_SCHEDULE_GROUP_KEYColumn.ColumnName 
+                = (ModalityScheduleGroup.MODALITY_SCHEDULERow[])mdsModalityScheduleGroup.MODALITY_SCHEDULE.Select(mdsModalityScheduleGroup.MODALITY_SCHEDULE.SPS_CODE_KEYColumn.ColumnName 
+                    + " = " + SPSCode + " and " + mdsModalityScheduleGroup.MODALITY_SCHEDULE.MODALITY_SCHEDULE_GROUP_KEYColumn.ColumnName 
                     + " = " + UserContext.getInstance().DefaultModalityScheduleGroupKey);
 
             Modality filteredModalityDataSet = new Modality();

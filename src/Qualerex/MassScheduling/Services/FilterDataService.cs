@@ -166,10 +166,10 @@ namespace Qualerex.MassScheduling.Services
                 "<FilterFieldType>Decimal</FilterFieldType><DataType>System.Decimal</DataType><DesignComment>Patient Key</DesignComment><Required>false</Required><Relation>=</Relation><Value>{0}</Value></Panel></FilterFields>", 
                 addPatientToGroupEventArgs.PatientKey);
 
-            MassGroups masterFilters = GetFilterGroups();
+            MassGroups filterGroups = GetFilterGroups();
             // groupRows[0] assumes the group key exists; an unknown key throws
             // IndexOutOfRangeException here.
-            MassGroups.MM_SCREEN_GROUPRow[] groupRows = masterFilters.MM_SCREEN_GROUP.Select("MM_SCREEN_GROUP_KEY = " + addPatientToGroupEventArgs.ScreenGroupId) as MassGroups.MM_SCREEN_GROUPRow[];
+            MassGroups.MM_SCREEN_GROUPRow[] groupRows = filterGroups.MM_SCREEN_GROUP.Select("MM_SCREEN_GROUP_KEY = " + addPatientToGroupEventArgs.ScreenGroupId) as MassGroups.MM_SCREEN_GROUPRow[];
             // Passes -1 as the screening group type key and false for excludeDuplicates, because
             // duplicates were already checked above.
             DataSet patientMatchesFilter = RunGroupFilter(filterFieldPanelXMLstring, groupRows[0].FILTER_TEMPLATE_KEY, false, -1);
@@ -199,7 +199,7 @@ namespace Qualerex.MassScheduling.Services
         }
 
         /// <summary>
-        /// Returns null on any failure, including a failure inside setParamtersForFilterWebService,
+        /// Returns null on any failure, including a failure inside setParametersForFilterWebService,
         /// which leaves whereClauseArr null so the Length check throws. Callers must treat null as
         /// "no result", not as an empty match.
         /// </summary>
@@ -212,7 +212,7 @@ namespace Qualerex.MassScheduling.Services
             {
                 string tables;
                 string[] whereClauseArr;
-                setParamtersForFilterWebService(filterFieldPanelXMLstring, template_key, out tables, out whereClauseArr);
+                setParametersForFilterWebService(filterFieldPanelXMLstring, template_key, out tables, out whereClauseArr);
                 string whereClauseArrStr = "no where condition";
                 if (whereClauseArr.Length > 0)
                 {
@@ -249,22 +249,22 @@ namespace Qualerex.MassScheduling.Services
             // GetGroup returns null for an unknown key, and reading its fields then throws, since
             // nothing here catches it.
             MassGroups.MM_SCREEN_GROUPRow group = GetGroup(screen_group_key);
-            DataSet reultSet = RunGroupFilter(group.PARAMETER_VALUES, group.FILTER_TEMPLATE_KEY, excludeDuplicates, group.SCREENING_GROUP_TYPE_KEY);
+            DataSet resultSet = RunGroupFilter(group.PARAMETER_VALUES, group.FILTER_TEMPLATE_KEY, excludeDuplicates, group.SCREENING_GROUP_TYPE_KEY);
             MassGroups patientsByGroup = GetPatientsByScreenGroup(screen_group_key);
             MassGroups.MM_SCREEN_GRP_X_PATIENTDataTable dtScreenGrpXPatient = patientsByGroup.MM_SCREEN_GRP_X_PATIENT;
 
-            if (reultSet != null && reultSet.Tables[0].Rows.Count > 0)
+            if (resultSet != null && resultSet.Tables[0].Rows.Count > 0)
             {
-                var resultSetKeys = reultSet.Tables[0].AsEnumerable().Select(row => (decimal)row[0]);
+                var resultSetKeys = resultSet.Tables[0].AsEnumerable().Select(row => (decimal)row[0]);
                 // Column index 1 of MM_SCREEN_GRP_X_PATIENT is taken as the patient key, and
                 // column 0 of the filter result likewise. Both casts need decimal values.
                 var existingSetKeys = dtScreenGrpXPatient.AsEnumerable().Select(row => (decimal)row[1]);
 
-                var keysNotExistingInExisitingSet = resultSetKeys.Except(existingSetKeys);
-                int countKeysNotExistingInExisitingSet = keysNotExistingInExisitingSet.Count();
+                var keysNotExistingInExistingSet = resultSetKeys.Except(existingSetKeys);
+                int countKeysNotExistingInExistingSet = keysNotExistingInExistingSet.Count();
                 // Example: the filter returns keys {1,2,3} and the group has {1,2}, so {3} is new
                 // and the whole result set is returned, not just the new keys.
-                return countKeysNotExistingInExisitingSet == 0 ? null : reultSet;
+                return countKeysNotExistingInExistingSet == 0 ? null : resultSet;
             }
             return null;
         }
@@ -284,7 +284,7 @@ namespace Qualerex.MassScheduling.Services
                        filterFieldPanelXMLstring, template_key));
                 string tables;
                 string[] whereClauseArr;
-                setParamtersForFilterWebService(filterFieldPanelXMLstring, template_key, out tables, out whereClauseArr);
+                setParametersForFilterWebService(filterFieldPanelXMLstring, template_key, out tables, out whereClauseArr);
 
                 // ****** Run the filter query with the service api!!!!!!!*******
                 ServiceWse facade = RISDataStore.getInstance() as ServiceWse;
@@ -315,7 +315,7 @@ namespace Qualerex.MassScheduling.Services
             {
                 string tables;
                 string[] whereClauseArr;
-                setParamtersForFilterWebService(group.PARAMETER_VALUES, group.FILTER_TEMPLATE_KEY, out tables, out whereClauseArr);
+                setParametersForFilterWebService(group.PARAMETER_VALUES, group.FILTER_TEMPLATE_KEY, out tables, out whereClauseArr);
                 string whereClauseArrStr = "no where condition";
                 if (whereClauseArr.Length > 0)
                 {
@@ -343,7 +343,7 @@ namespace Qualerex.MassScheduling.Services
         /// one per panel that has a condition. The template's master filter is added as one more
         /// parenthesised clause. On error, tables is "" and whereClauseArr is null.
         /// </summary>
-        private void setParamtersForFilterWebService(string filterFieldPanelXMLstring, decimal template_key, out string tables, out string[] whereClauseArr)
+        private void setParametersForFilterWebService(string filterFieldPanelXMLstring, decimal template_key, out string tables, out string[] whereClauseArr)
         {
             try
             {
@@ -409,7 +409,7 @@ namespace Qualerex.MassScheduling.Services
             catch (Exception ex)
             {
                 if (FiltersWorkItem.Logger.IsErrorEnabled)
-                    FiltersWorkItem.Logger.Error("There was an exception during setParamtersForFilterWebService()", ex);
+                    FiltersWorkItem.Logger.Error("There was an exception during setParametersForFilterWebService()", ex);
                 tables = "";
                 whereClauseArr = null;
             }
@@ -458,8 +458,8 @@ namespace Qualerex.MassScheduling.Services
             // New link rows are added to a freshly loaded group data set and saved through the
             // named update. The rows are added, not merged, so existing links are left as they
             // are.
-            MassGroups masterFilters = GetFilterGroups();
-            MassGroups.MM_SCREEN_GRP_X_PATIENTDataTable dtScreenGrpXPatientNew = masterFilters.MM_SCREEN_GRP_X_PATIENT;
+            MassGroups filterGroups = GetFilterGroups();
+            MassGroups.MM_SCREEN_GRP_X_PATIENTDataTable dtScreenGrpXPatientNew = filterGroups.MM_SCREEN_GRP_X_PATIENT;
             foreach (DataRow dr in newPatientKeys.Tables[0].Rows)
             {
                 MassGroups.MM_SCREEN_GRP_X_PATIENTRow rw = dtScreenGrpXPatientNew.NewMM_SCREEN_GRP_X_PATIENTRow();
@@ -468,13 +468,13 @@ namespace Qualerex.MassScheduling.Services
                 dtScreenGrpXPatientNew.Rows.Add(rw);
             }
 
-            UpdateMassSchedulingFiltersData(masterFilters, "UpdateMMScreeGroupXPatientTable");
+            UpdateMassSchedulingFiltersData(filterGroups, "UpdateMMScreeGroupXPatientTable");
         }
 
         private MassGroups.MM_SCREEN_GROUPRow GetGroup(decimal screenGroupKey)
         {
-            MassGroups masterFilters = GetFilterGroups();
-            MassGroups.MM_SCREEN_GROUPRow[] groupRows = masterFilters.MM_SCREEN_GROUP.Select("MM_SCREEN_GROUP_KEY = " + screenGroupKey) as MassGroups.MM_SCREEN_GROUPRow[];
+            MassGroups filterGroups = GetFilterGroups();
+            MassGroups.MM_SCREEN_GROUPRow[] groupRows = filterGroups.MM_SCREEN_GROUP.Select("MM_SCREEN_GROUP_KEY = " + screenGroupKey) as MassGroups.MM_SCREEN_GROUPRow[];
             return groupRows.Length > 0
                              ? groupRows[0] as MassGroups.MM_SCREEN_GROUPRow
                              : null;
@@ -510,26 +510,26 @@ namespace Qualerex.MassScheduling.Services
             {
                 return string.Empty;
             }
-            string[] filterFields = new[] { "SITE_PERSON", "SITE_PATIENT", "PATIENT", "PERSON" };
+            string[] knownTables = new[] { "SITE_PERSON", "SITE_PATIENT", "PATIENT", "PERSON" };
 
             StringBuilder tables = new StringBuilder();
             // Splits on dots, operators, brackets and spaces so that a table name is directly
             // followed by its column name. Example: "PERSON.SEX = 'F'" gives "PERSON", "SEX", ...
-            var filterFlelds = masterFilter.Split(new[] { '.', '=', '(', ')', '!', '<', '>', '+', '-', '*', '/', '%', ' ' });
-            for (int i = 0; i < filterFlelds.Length; i++)
+            var filterTokens = masterFilter.Split(new[] { '.', '=', '(', ')', '!', '<', '>', '+', '-', '*', '/', '%', ' ' });
+            for (int i = 0; i < filterTokens.Length; i++)
             {
                 // The match ignores case. A known table name that is the last token makes i + 1
                 // run past the end of the array.
-                if (filterFields.Contains(filterFlelds[i].ToUpper()))
+                if (knownTables.Contains(filterTokens[i].ToUpper()))
                 {
-                    if (filterFlelds[i].ToUpper().StartsWith(SITE_TABLE_PREFIX))
+                    if (filterTokens[i].ToUpper().StartsWith(SITE_TABLE_PREFIX))
                     {
-                        filterFlelds[i] = filterFlelds[i].Substring(SITE_TABLE_PREFIX.Length);
-                        tables.Append(filterFlelds[i].ToUpper() + "." + filterFlelds[i + 1].ToUpper() + ";");
+                        filterTokens[i] = filterTokens[i].Substring(SITE_TABLE_PREFIX.Length);
+                        tables.Append(filterTokens[i].ToUpper() + "." + filterTokens[i + 1].ToUpper() + ";");
                     }
                     else
                     {
-                        tables.Append(filterFlelds[i].ToUpper() + "." + filterFlelds[i + 1].ToUpper() + ";");
+                        tables.Append(filterTokens[i].ToUpper() + "." + filterTokens[i + 1].ToUpper() + ";");
                     }
                 }
             }

@@ -20,11 +20,11 @@ namespace Qualerex.MassScheduling.Services
 
         public ApplicationUser GetAppUserLookup()
         {
-            ApplicationUser dataTable = new ApplicationUser();
+            ApplicationUser dsAppUser = new ApplicationUser();
             // The new instance is used only for its DataSetName, which serves as the lookup table
             // key, and is then replaced by the fetched table.
-            dataTable = (ApplicationUser)Velneto.RISr2.Datastore.RISDataStore.getInstance().getLookupTable(dataTable.DataSetName);
-            return dataTable;
+            dsAppUser = (ApplicationUser)Velneto.RISr2.Datastore.RISDataStore.getInstance().getLookupTable(dsAppUser.DataSetName);
+            return dsAppUser;
         }
 
         public System.Data.DataTable GetGroupBatchDetails(decimal scrGrpBatchKey)

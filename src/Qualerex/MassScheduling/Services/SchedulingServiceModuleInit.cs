@@ -26,8 +26,8 @@ namespace Qualerex.MassScheduling.Services
         {
             base.Load();
             
-            SchedulingServiceWorkItem hssWorkItem = parentWorkItem.WorkItems.AddNew<SchedulingServiceWorkItem>();
-            hssWorkItem.Run();
+            SchedulingServiceWorkItem schedulingServiceWorkItem = parentWorkItem.WorkItems.AddNew<SchedulingServiceWorkItem>();
+            schedulingServiceWorkItem.Run();
 	    }
     }
 }
