@@ -78,10 +78,6 @@ namespace MassScheduling.Services
             , string sDBViewName)
         {
             //un scheduled patients are cash patients with no SPS_ID key (not scheduled to any SPS).
-            PatientDetail patientDetail = new PatientDetail();
-            SPSDetail spsDetail = new SPSDetail();
-            Modality modalityDetail = new Modality();
-            
 
             // Count from the datastore result is reported as vipCount; the table returned is its
             // first table.
@@ -159,9 +155,8 @@ namespace MassScheduling.Services
                     + " = " + SPSCode + " and " + mdsModalityScheduleGroup.MODALITY_SCHEDULE.MODALITY_SCHEDULE_GROUP_KEYColumn.ColumnName 
                     + " = " + UserContext.getInstance().DefaultModalityScheduleGroupKey);
 
-            Modality filteredModalityDataSet = new Modality();
             // Clone copies the schema only, so the filtered set starts empty.
-            filteredModalityDataSet = (Velneto.RISr2.Datastore.WebReference.Modality)mdsModalities.Clone();
+            Modality filteredModalityDataSet = (Velneto.RISr2.Datastore.WebReference.Modality)mdsModalities.Clone();
 
             foreach(ModalityScheduleGroup.MODALITY_SCHEDULERow msRow in msrRows)
             {
@@ -284,7 +279,7 @@ namespace MassScheduling.Services
                             , dDefaultDuration, dMMScreenGroupKey, dScreeningGroupTypeKey);
 
             // Returns the number of SPS rows the search produced.
-            return (decimal)m_dscSearchResult.spsDetail.SPS.Rows.Count;
+            return m_dscSearchResult.spsDetail.SPS.Rows.Count;
         }
 
         /// <summary>
@@ -308,8 +303,7 @@ namespace MassScheduling.Services
         
         public void RemovePatientFromScreeningGroup(decimal dPersonKey, decimal dScreeningGroupKey)
         {  
-            MassSchedulingFilterGroups filterGroups = new MassSchedulingFilterGroups();
-            filterGroups = RISDataStore.getInstance().GetPatientsByScreenGroup(dScreeningGroupKey);
+            MassSchedulingFilterGroups filterGroups = RISDataStore.getInstance().GetPatientsByScreenGroup(dScreeningGroupKey);
             // Assumes the person is in the group; with no match row[0] throws, and with several
             // only the first is deleted.
             DataRow[] row = filterGroups.MM_SCREEN_GRP_X_PATIENT.Select(filterGroups.MM_SCREEN_GRP_X_PATIENT

@@ -53,10 +53,9 @@ namespace Qualerex.MassScheduling.Services
                 return;
             }
 
-            MassSchedulingFilterGroups filterGroups = new MassSchedulingFilterGroups();
             // The group's patient links are loaded fresh from the datastore before rows are marked
             // for deletion.
-            filterGroups = RISDataStore.getInstance().GetPatientsByScreenGroup(dScreeningGroupKey); 
+            MassSchedulingFilterGroups filterGroups = RISDataStore.getInstance().GetPatientsByScreenGroup(dScreeningGroupKey); 
 			
             // the string is a list of person keys delimited by ','
             string strPersonKeys = "(" + string.Join(", ", personKeysList) + ")";

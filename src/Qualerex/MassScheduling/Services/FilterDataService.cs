@@ -394,15 +394,6 @@ namespace Qualerex.MassScheduling.Services
                     whereClauseArray.Add("(" + masterFilter + ")");
                 }
 
-                if (FiltersWorkItem.Logger.IsDebugEnabled)
-                {
-                    string whereClauseArrStr = "";
-                    if (whereClauseArray.Count > 0)
-                    {
-                        whereClauseArrStr = whereClauseArray.Aggregate((s1, s2) => s1 + "," + s2);
-                    }
-                }
-                
                 tables = tablesSB.ToString();
                 whereClauseArr = whereClauseArray.ToArray();
             }
@@ -433,8 +424,6 @@ namespace Qualerex.MassScheduling.Services
             {
                 if (FiltersWorkItem.Logger.IsDebugEnabled)
                     FiltersWorkItem.Logger.Debug("Performing match for removing existing patients from the new list that includes all patient belong to the filter/group");
-                int i = 0;
-                int j = 0;
                 newPatientKeys = new DataSet();
                 DataTable dt = new DataTable("patients");
                 dt.Columns.Add("patient_key", Type.GetType("System.Decimal"));
@@ -446,9 +435,7 @@ namespace Qualerex.MassScheduling.Services
                     if (dr2.Length == 0)
                     {
                         dt.Rows.Add(new object[] { (decimal)dr[0] });
-                        j++;
                     }
-                    i++;
                 }
                 newPatientKeys.Tables.Add(dt);
             }
@@ -476,7 +463,7 @@ namespace Qualerex.MassScheduling.Services
             MassGroups filterGroups = GetFilterGroups();
             MassGroups.MM_SCREEN_GROUPRow[] groupRows = filterGroups.MM_SCREEN_GROUP.Select("MM_SCREEN_GROUP_KEY = " + screenGroupKey) as MassGroups.MM_SCREEN_GROUPRow[];
             return groupRows.Length > 0
-                             ? groupRows[0] as MassGroups.MM_SCREEN_GROUPRow
+                             ? groupRows[0]
                              : null;
         }
 
